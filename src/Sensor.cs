@@ -56,6 +56,7 @@ public class Sensor : MonoBehaviour
 	void Start()
 	{
 		t = transform;
+		StartCoroutine(Check_Routine());
 	}
 	
 	IEnumerator Check_Routine()
