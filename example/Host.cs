@@ -212,12 +212,13 @@ public class Host
 
 	static void Show_Engine_State(Component c, TextWriter output)
 	{
+		var shown = new HashSet<string>();
 		for (Type t = c.GetType(); t != typeof(Component) && t != typeof(Behaviour); t = t.BaseType)
 		{
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
 				if (!f.FieldType.IsNested) output.WriteLine("    " + f.Name + " = " + Format(f.GetValue(c)));
 			foreach (PropertyInfo p in t.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
-				if (p.GetIndexParameters().Length == 0) output.WriteLine("    " + p.Name + " = " + Format(p.GetValue(c)));
+				if (p.GetIndexParameters().Length == 0 && shown.Add(p.Name)) output.WriteLine("    " + p.Name + " = " + Format(p.GetValue(c)));
 		}
 		if (c is Behaviour b) output.WriteLine("    enabled = " + b.enabled);
 	}

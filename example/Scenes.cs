@@ -15,6 +15,12 @@ public static partial class Scenes
 		{ "rotate", Rotate },
 		{ "sphere", Sphere },
 		{ "tools", Tools },
+		{ "detection", Detection },
+		{ "sensor", Sensor },
+		{ "car", Car },
+		{ "gravity", Gravity },
+		{ "platform", Platform },
+		{ "spawner", Spawner },
 	};
 
 	/// <summary>

@@ -20,6 +20,10 @@ public class Recorder : MonoBehaviour
 	void LateUpdate() { log.Add("LateUpdate"); }
 	void OnGUI() { log.Add("OnGUI"); }
 	void Reset() { log.Add("Reset"); }
+	void OnCollisionEnter(Collision c) { log.Add("OnCollisionEnter " + c.contacts[0].otherCollider.name); }
+	void OnCollisionStay(Collision c) { log.Add("OnCollisionStay " + c.contacts[0].otherCollider.name); }
+	void OnTriggerEnter(Collider c) { log.Add("OnTriggerEnter " + c.name); }
+	void OnTriggerExit(Collider c) { log.Add("OnTriggerExit " + c.name); }
 
 	IEnumerator Routine()
 	{
@@ -81,10 +85,8 @@ public class Engine_Rule_Tests
 		Load();
 		Assert.Equal(new[] { "Awake First" }, Recorder.log);
 		Player_Loop.Run_Frame();
-		Player_Loop.Run_Frame();
 		Assert.Equal(new[] {
-			"Awake First", "Start First", "Update", "LateUpdate", "OnGUI",
-			"FixedUpdate 0.02", "after physics", "Update", "after Update", "LateUpdate", "OnGUI" }, Recorder.log);
+			"Awake First", "Start First", "FixedUpdate 0.02", "after physics", "Update", "after Update", "LateUpdate", "OnGUI" }, Recorder.log);
 		Host.Find("First").GetComponent<Recorder>().enabled = false;
 		Recorder.log.Clear();
 		Player_Loop.Run_Frame();

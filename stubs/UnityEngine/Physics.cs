@@ -52,6 +52,22 @@ namespace UnityEngine
 			AddTorque(Vector3.Cross(point - transform.TransformPoint(centerOfMass), force), mode);
 		}
 
+		internal Vector3 Offset(Vector3 point) { return point - transform.TransformPoint(centerOfMass); }
+
+		internal Vector3 Point_Velocity(Vector3 point) { return velocity + Vector3.Cross(angularVelocity, Offset(point)); }
+
+		// How much the point's speed along n changes for a unit impulse along n.
+		internal float Response(Vector3 point, Vector3 n)
+		{
+			return 1f + (freezeRotation ? 0f : Vector3.Cross(Offset(point), n).sqrMagnitude);
+		}
+
+		internal void Apply_Impulse(Vector3 point, Vector3 impulse)
+		{
+			velocity += impulse;
+			if (!freezeRotation) angularVelocity += Vector3.Cross(Offset(point), impulse);
+		}
+
 		internal void Integrate(float dt)
 		{
 			if (useGravity) velocity += Physics.gravity * dt;
@@ -358,7 +374,7 @@ namespace UnityEngine
 			foreach (GameObject g in Player_Loop.objects.ToArray())
 				if (g.activeInHierarchy && g.GetComponent<Rigidbody>() is Rigidbody r && !r.isKinematic && bodies.Add(r)) r.Integrate(dt);
 
-			// Solid pairs are pushed apart; the moving body loses its velocity into the contact.
+			// Solid pairs are pushed apart, and an impulse at the contact stops them closing.
 			for (int pass = 0; pass < 4; pass++)
 				for (int i = 0; i < colliders.Count; i++)
 					for (int j = i + 1; j < colliders.Count; j++)
@@ -369,17 +385,14 @@ namespace UnityEngine
 						ContactPoint c = Deepest(a, b);
 						if (c.depth <= 0f) continue;
 						float share = ra != null && rb != null ? 0.5f : 1f;
-						float closing = Vector3.Dot((ra != null ? ra.velocity : Vector3.zero) - (rb != null ? rb.velocity : Vector3.zero), c.normal);
-						if (ra != null)
-						{
-							ra.transform.position += c.normal * c.depth * share;
-							if (closing < 0f) ra.velocity -= c.normal * closing * share;
-						}
-						if (rb != null)
-						{
-							rb.transform.position -= c.normal * c.depth * share;
-							if (closing < 0f) rb.velocity += c.normal * closing * share;
-						}
+						if (ra != null) ra.transform.position += c.normal * c.depth * share;
+						if (rb != null) rb.transform.position -= c.normal * c.depth * share;
+						Vector3 va = ra != null ? ra.Point_Velocity(c.point) : Vector3.zero, vb = rb != null ? rb.Point_Velocity(c.point) : Vector3.zero;
+						float closing = Vector3.Dot(va - vb, c.normal);
+						if (closing >= 0f) continue;
+						float impulse = -closing / ((ra != null ? ra.Response(c.point, c.normal) : 0f) + (rb != null ? rb.Response(c.point, c.normal) : 0f));
+						if (ra != null) ra.Apply_Impulse(c.point, c.normal * impulse);
+						if (rb != null) rb.Apply_Impulse(c.point, -c.normal * impulse);
 					}
 
 			var now_touching = new HashSet<(Collider, Collider)>();
