@@ -21,6 +21,7 @@ public static partial class Scenes
 		{ "gravity", Gravity },
 		{ "platform", Platform },
 		{ "spawner", Spawner },
+		{ "fps", Fps },
 	};
 
 	/// <summary>
