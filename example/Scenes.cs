@@ -22,6 +22,9 @@ public static partial class Scenes
 		{ "platform", Platform },
 		{ "spawner", Spawner },
 		{ "fps", Fps },
+		{ "rigidbody_fps", Rigidbody_Fps },
+		{ "souls", Souls },
+		{ "third_person", Third_Person },
 	};
 
 	/// <summary>

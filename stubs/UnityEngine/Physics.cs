@@ -104,6 +104,9 @@ namespace UnityEngine
 		// Signed distance from p to the surface, negative inside, and the outward normal there.
 		internal abstract float Distance(Vector3 p, out Vector3 normal);
 
+		// The normal a ray gets where it meets the surface near p.
+		internal virtual Vector3 Ray_Normal(Vector3 p, Vector3 normal) { return normal; }
+
 		// Spheres and capsules: the segment whose points lie radius inside the surface.
 		internal virtual bool Core(out Vector3 a, out Vector3 b, out float radius)
 		{
@@ -135,23 +138,41 @@ namespace UnityEngine
 			}
 		}
 
+		// The offset from the centre in the box's axes, and how far outside each face's slab it is.
+		void Local(Vector3 p, out Vector3 l, out Vector3 q)
+		{
+			l = transform.InverseTransformPoint(p) - center;
+			Vector3 h = size * 0.5f;
+			q = new Vector3(Mathf.Abs(l.x) - h.x, Mathf.Abs(l.y) - h.y, Mathf.Abs(l.z) - h.z);
+		}
+
+		// The face whose slab the point is farthest outside of (or least inside).
+		Vector3 Face(Vector3 l, Vector3 q)
+		{
+			if (q.x >= q.y && q.x >= q.z) return transform.rotation * new Vector3(Mathf.Sign(l.x), 0, 0);
+			if (q.y >= q.z) return transform.rotation * new Vector3(0, Mathf.Sign(l.y), 0);
+			return transform.rotation * new Vector3(0, 0, Mathf.Sign(l.z));
+		}
+
 		internal override float Distance(Vector3 p, out Vector3 normal)
 		{
-			Vector3 l = transform.InverseTransformPoint(p) - center;
-			Vector3 h = size * 0.5f;
-			Vector3 q = new Vector3(Mathf.Abs(l.x) - h.x, Mathf.Abs(l.y) - h.y, Mathf.Abs(l.z) - h.z);
-			float d;
-			if (q.x > 0f || q.y > 0f || q.z > 0f)
+			Local(p, out Vector3 l, out Vector3 q);
+			if (q.x <= 0f && q.y <= 0f && q.z <= 0f)
 			{
-				Vector3 c = new Vector3(Mathf.Clamp(l.x, -h.x, h.x), Mathf.Clamp(l.y, -h.y, h.y), Mathf.Clamp(l.z, -h.z, h.z));
-				normal = (l - c).normalized;
-				d = (l - c).magnitude;
+				normal = Face(l, q);
+				return Mathf.Max(q.x, Mathf.Max(q.y, q.z));
 			}
-			else if (q.x >= q.y && q.x >= q.z) { normal = new Vector3(Mathf.Sign(l.x), 0, 0); d = q.x; }
-			else if (q.y >= q.z) { normal = new Vector3(0, Mathf.Sign(l.y), 0); d = q.y; }
-			else { normal = new Vector3(0, 0, Mathf.Sign(l.z)); d = q.z; }
-			normal = transform.rotation * normal;
-			return d;
+			Vector3 h = size * 0.5f;
+			Vector3 outside = l - new Vector3(Mathf.Clamp(l.x, -h.x, h.x), Mathf.Clamp(l.y, -h.y, h.y), Mathf.Clamp(l.z, -h.z, h.z));
+			normal = transform.rotation * outside.normalized;
+			return outside.magnitude;
+		}
+
+		// A ray meets a face, even at an edge where the distance's normal is rounded.
+		internal override Vector3 Ray_Normal(Vector3 p, Vector3 normal)
+		{
+			Local(p, out Vector3 l, out Vector3 q);
+			return Face(l, q);
 		}
 
 		internal Vector3[] Corners()
@@ -309,7 +330,9 @@ namespace UnityEngine
 				if (d < 0f && i == 0) return false;
 				if (d < 1e-4f)
 				{
-					hit = new RaycastHit { point = origin + direction * t - n * (d + radius), normal = n, distance = t, collider = c };
+					Vector3 point = origin + direction * t - n * (d + radius);
+					if (radius == 0f) n = c.Ray_Normal(point, n);
+					hit = new RaycastHit { point = point, normal = n, distance = t, collider = c };
 					return true;
 				}
 				t += d;
