@@ -25,6 +25,7 @@ public static partial class Scenes
 		{ "rigidbody_fps", Rigidbody_Fps },
 		{ "souls", Souls },
 		{ "third_person", Third_Person },
+		{ "generic", Generic },
 	};
 
 	/// <summary>
