@@ -8,23 +8,8 @@ public static partial class Scenes
 {
 	static void Fps()
 	{
-		Block("Ground", new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200), Vector3.zero);
-		// A step 0.3 high, lower than the Mover's step gap of 0.5.
-		Block("Step", new Vector3(0, 0.15f, 8), new Vector3(6, 0.3f, 4), Vector3.zero);
-		// 40 degrees, steeper than slope_limit; it falls toward -x.
-		Block("Slope", new Vector3(15, 2, 0), new Vector3(10, 1, 8), new Vector3(0, 0, 40));
-
-		GameObject player = Make("Player", null, Vector3.zero);
-		Rigidbody body = player.AddComponent<Rigidbody>();
-		body.useGravity = false;
-		body.freezeRotation = true;
-		// The capsule as Mover sets it up in the editor, with the player's origin at its feet:
-		// height 2 less the step gap of 0.5.
-		CapsuleCollider capsule = player.AddComponent<CapsuleCollider>();
-		capsule.height = 1.5f;
-		capsule.center = new Vector3(0, 1.25f, 0);
-		player.AddComponent<Sensor>();
-		player.AddComponent<Mover>().collider_offset = new Vector3(0, 0.5f, 0);
+		Mover_Level("Step", new Vector3(0, 0.15f, 8), new Vector3(6, 0.3f, 4));
+		GameObject player = Mover_Player(Vector3.zero);
 		FPS_Controller controller = player.AddComponent<FPS_Controller>();
 		controller.jump_speed = 6f;
 
@@ -46,6 +31,35 @@ public static partial class Scenes
 		GameObject fps_text = Make("FPS_Text", null, Vector3.zero);
 		Make("FPS_Display", null, Vector3.zero).AddComponent<FPS_Display>()._text = fps_text.AddComponent<Text>();
 		Menu(player);
+	}
+
+	/// <summary>
+	/// Wide ground, a low block (a step lower than the Mover's step gap of 0.5) and a slope of 40
+	/// degrees, steeper than slope_limit, at x 11 to 19 falling toward -x.
+	/// </summary>
+	static void Mover_Level(string block_name, Vector3 block_position, Vector3 block_size)
+	{
+		Block("Ground", new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200), Vector3.zero);
+		Block(block_name, block_position, block_size, Vector3.zero);
+		Block("Slope", new Vector3(15, 2, 0), new Vector3(10, 1, 8), new Vector3(0, 0, 40));
+	}
+
+	/// <summary>
+	/// A player on Mover with its origin at its feet, and its capsule as Mover sets it up in the
+	/// editor: height 2 less the step gap of 0.5.
+	/// </summary>
+	static GameObject Mover_Player(Vector3 position)
+	{
+		GameObject player = Make("Player", null, position);
+		Rigidbody body = player.AddComponent<Rigidbody>();
+		body.useGravity = false;
+		body.freezeRotation = true;
+		CapsuleCollider capsule = player.AddComponent<CapsuleCollider>();
+		capsule.height = 1.5f;
+		capsule.center = new Vector3(0, 1.25f, 0);
+		player.AddComponent<Sensor>();
+		player.AddComponent<Mover>().collider_offset = new Vector3(0, 0.5f, 0);
+		return player;
 	}
 
 	/// <summary>

@@ -8,21 +8,9 @@ public static partial class Scenes
 {
 	static void Generic()
 	{
-		Block("Ground", new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200), Vector3.zero);
-		// Under the right foot of the player standing at (0, 0, 5).
-		Block("Raised", new Vector3(1.55f, 0.15f, 5), new Vector3(2.9f, 0.3f, 2), Vector3.zero);
-		// 40 degrees, steeper than slope_limit; it falls toward -x.
-		Block("Slope", new Vector3(15, 2, 0), new Vector3(10, 1, 8), new Vector3(0, 0, 40));
-
-		GameObject player = Make("Player", null, new Vector3(0, 0, 5));
-		Rigidbody body = player.AddComponent<Rigidbody>();
-		body.useGravity = false;
-		body.freezeRotation = true;
-		CapsuleCollider capsule = player.AddComponent<CapsuleCollider>();
-		capsule.height = 1.5f;
-		capsule.center = new Vector3(0, 1.25f, 0);
-		player.AddComponent<Sensor>();
-		player.AddComponent<Mover>().collider_offset = new Vector3(0, 0.5f, 0);
+		// The raised block lies under the right foot of the player.
+		Mover_Level("Raised", new Vector3(1.55f, 0.15f, 5), new Vector3(2.9f, 0.3f, 2));
+		GameObject player = Mover_Player(new Vector3(0, 0, 5));
 		Generic_Controller controller = player.AddComponent<Generic_Controller>();
 		controller.speed_display = Make("Speed_Text", null, Vector3.zero).AddComponent<Text>();
 

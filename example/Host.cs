@@ -182,7 +182,7 @@ public class Host
 	/// <summary>
 	/// The object's pose, then each component's Inspector fields and what the engine holds for it.
 	/// </summary>
-	public static void Show(GameObject g, TextWriter output)
+	static void Show(GameObject g, TextWriter output)
 	{
 		output.WriteLine(g.name + "  position " + g.transform.position + "  rotation " + g.transform.rotation.eulerAngles + "  active " + g.activeInHierarchy);
 		foreach (Component c in g.GetComponents<Component>())
@@ -223,7 +223,7 @@ public class Host
 		if (c is Behaviour b) output.WriteLine("    enabled = " + b.enabled);
 	}
 
-	public static string Format(object value)
+	static string Format(object value)
 	{
 		switch (value)
 		{

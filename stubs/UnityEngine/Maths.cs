@@ -198,7 +198,7 @@ namespace UnityEngine
 			return q.Normalized();
 		}
 
-		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
+		static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
 		public static float Angle(Quaternion a, Quaternion b)
 		{
@@ -336,9 +336,7 @@ namespace UnityEngine
 
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
 
-		public Vector3 size { get { return extents * 2f; } }
 		public Vector3 min { get { return center - extents; } }
-		public Vector3 max { get { return center + extents; } }
 
 		public override string ToString() { return "Center: " + center + ", Extents: " + extents; }
 	}

@@ -125,8 +125,6 @@ namespace UnityEngine
 			transform = (Transform)Add(typeof(Transform));
 		}
 
-		public bool activeSelf { get { return active_self; } }
-
 		public bool activeInHierarchy
 		{
 			get

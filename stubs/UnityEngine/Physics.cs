@@ -10,7 +10,7 @@ namespace UnityEngine
 
 	public enum CollisionDetectionMode { Discrete, Continuous }
 
-	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+	public enum QueryTriggerInteraction { UseGlobal, Ignore }
 
 	public class Rigidbody : Component
 	{
@@ -250,7 +250,6 @@ namespace UnityEngine
 	{
 		public Vector3 point;
 		public Vector3 normal;
-		public Collider thisCollider;
 		public Collider otherCollider;
 		internal float depth;
 	}
@@ -355,14 +354,14 @@ namespace UnityEngine
 				}
 				Vector3 at = p + (q - p) * ((lo + hi) * 0.5f);
 				float d = b.Distance(at, out Vector3 n);
-				return new ContactPoint { point = at - n * d, normal = n, depth = r - d, thisCollider = a, otherCollider = b };
+				return new ContactPoint { point = at - n * d, normal = n, depth = r - d, otherCollider = b };
 			}
 			if (b.Core(out _, out _, out _))
 			{
 				ContactPoint c = Deepest(b, a);
-				return new ContactPoint { point = c.point, normal = -c.normal, depth = c.depth, thisCollider = a, otherCollider = b };
+				return new ContactPoint { point = c.point, normal = -c.normal, depth = c.depth, otherCollider = b };
 			}
-			var deepest = new ContactPoint { depth = float.NegativeInfinity, thisCollider = a, otherCollider = b };
+			var deepest = new ContactPoint { depth = float.NegativeInfinity, otherCollider = b };
 			foreach (Vector3 corner in ((BoxCollider)a).Corners())
 			{
 				float d = b.Distance(corner, out Vector3 n);
@@ -437,7 +436,7 @@ namespace UnityEngine
 						now_touching.Add((a, b));
 						string message = touching.Contains((a, b)) ? "OnCollisionStay" : "OnCollisionEnter";
 						Collision_Message(message, a, b, c);
-						Collision_Message(message, b, a, new ContactPoint { point = c.point, normal = -c.normal, depth = c.depth, thisCollider = b, otherCollider = a });
+						Collision_Message(message, b, a, new ContactPoint { point = c.point, normal = -c.normal, depth = c.depth, otherCollider = a });
 					}
 				}
 			foreach ((Collider a, Collider b) in overlapping)
