@@ -403,7 +403,7 @@ namespace UnityEngine
 					{
 						Collider a = colliders[i], b = colliders[j];
 						Rigidbody ra = Dynamic(a), rb = Dynamic(b);
-						if (a.isTrigger || b.isTrigger || ra == null && rb == null || Same_Body(a, b) || !Near(a, b)) continue;
+						if (a.isTrigger || b.isTrigger || ra == null && rb == null || Excluded(a, b) || !Near(a, b)) continue;
 						ContactPoint c = Deepest(a, b);
 						if (c.depth <= 0f) continue;
 						float share = ra != null && rb != null ? 0.5f : 1f;
@@ -423,7 +423,7 @@ namespace UnityEngine
 				for (int j = i + 1; j < colliders.Count; j++)
 				{
 					Collider a = colliders[i], b = colliders[j];
-					if (Same_Body(a, b) || !a.attachedRigidbody && !b.attachedRigidbody || !Near(a, b)) continue;
+					if (Excluded(a, b) || !a.attachedRigidbody && !b.attachedRigidbody || !Near(a, b)) continue;
 					ContactPoint c = Deepest(a, b);
 					if (a.isTrigger || b.isTrigger)
 					{
@@ -445,7 +445,8 @@ namespace UnityEngine
 			overlapping = now_overlapping;
 		}
 
-		static bool Same_Body(Collider a, Collider b)
+		// Pairs that never touch: ignored ones, and colliders of one rigidbody.
+		static bool Excluded(Collider a, Collider b)
 		{
 			Rigidbody r = a.attachedRigidbody;
 			return ignored.Contains((a, b)) || r != null && r == b.attachedRigidbody;
