@@ -9,7 +9,7 @@ public class Smooth_Position_Vertical : MonoBehaviour {
 	
 	void Start () {
 	
-		current_position = transform.position;
+		current_position = transform.parent.position;
 		
 		local_offset = transform.localPosition;
 	}

@@ -20,10 +20,10 @@ public class Smooth_Transform : MonoBehaviour {
 	Quaternion rotation_offset;
 	
 	// Use this for initialization
-	void Start () {
+	void Awake () {
 		target = transform.parent;
 		
-		oldPosition	= transform.position;
+		oldPosition	= target.position;
 		oldRotation	= transform.rotation;
 		
 		position_offset = transform.localPosition;
@@ -42,6 +42,7 @@ public class Smooth_Transform : MonoBehaviour {
 	
 	public void Reset()
 	{
+		transform.localPosition = position_offset;
 		oldPosition = transform.position - position_offset;
 	}
 	

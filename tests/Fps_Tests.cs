@@ -81,11 +81,17 @@ public class Fps_Tests
 	public void Crouch_Halves_The_Mover_And_Lowers_The_View()
 	{
 		var host = new Host("fps");
-		host.Run("wait 0.3", "press LeftControl", "wait 0.05", "release LeftControl", "wait 1");
+		Transform view = Host.Find("Camera_Animation").transform;
+		// The view starts at the head, not one offset above it.
+		host.Run("wait 0.0167");
+		Assert.Equal(1.8f, view.position.y, 2);
+		// Crouched with the head pitched up, the view still drops straight down.
+		host.Run("wait 0.3", "press LeftControl", "wait 0.05", "release LeftControl", "mouse 0 -3", "wait 1", "mouse 0 0");
 		Assert.True(Controller().is_chrouching);
 		Assert.Equal(1f, Host.Find("Player").GetComponent<Mover>().collider_height);
 		Assert.Equal(0.75f, Host.Find("Player").GetComponent<CapsuleCollider>().height);
-		Assert.Equal(1.3f, Host.Find("Camera_Animation").transform.position.y, 1);
+		Assert.Equal(1.3f, view.position.y, 1);
+		Assert.Equal(0f, view.position.z, 2);
 		Assert.Equal(FPS_Controller.controller_state.grounded, Controller().current_controller_state);
 		// Sprinting stands the player up again.
 		host.Run("press LeftShift", "wait 0.1");

@@ -58,7 +58,10 @@ public class Generic_Player_Tests
 		SkinnedMeshRenderer body = Host.Find("Model").GetComponent<SkinnedMeshRenderer>();
 		host.Run("wait 0.3");
 		Assert.False(body.enabled);
-		host.Run("press E", "wait 1", "release E");
+		// The smoother starts where the head is: the camera does not jump up.
+		host.Run("press E", "wait 0.0167");
+		Assert.Equal(1.6f, cam.position.y, 2);
+		host.Run("wait 1", "release E");
 		Assert.InRange(cam.localPosition.z, -2f, -0.5f);
 		Assert.True(body.enabled);
 		host.Run("wait 1.1");
@@ -67,12 +70,14 @@ public class Generic_Player_Tests
 		Assert.Contains("_horizontal_movement.walk_speed = 2\n", shown);
 		Assert.Contains("_horizontal_movement.sprint_speed = 6\n", shown);
 		Assert.Contains("_camera_movement.rotate_camera_toward_movement = True", shown);
-		host.Run("press D", "wait 1", "release D");
+		host.Run("press D", "wait 1");
 		Assert.True(Host.Find("Camera_Rig").transform.rotation.eulerAngles.y > 5f);
 		host.Run("press Q", "wait 1", "release Q");
 		Assert.True(body.enabled);
-		host.Run("wait 1.1");
+		host.Run("wait 1.1", "release D");
 		Assert.Equal(0f, cam.localPosition.z, 3);
+		// Back in first person the camera sits on the head, not where the smoothing lag left it.
+		Assert.Equal(Host.Find("Player").transform.position.x, cam.position.x, 2);
 		Assert.False(body.enabled);
 		Assert.Contains("_horizontal_movement.walk_speed = 5\n", host.Run("show Player"));
 	}
