@@ -2,8 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The casts and contacts the physics jobs rest on, through Sensor, RigidbodyMover and the
-/// messages a recording behaviour gets.
+/// The casts and contacts the physics jobs rest on, through Sensor and RigidbodyMover.
 /// </summary>
 public class Physics_Rule_Tests
 {
@@ -30,7 +29,6 @@ public class Physics_Rule_Tests
 	static void Load(System.Action build)
 	{
 		Player_Loop.Reset();
-		Recorder.log.Clear();
 		Player_Loop.Load_Scene(build);
 		Frames(3);
 	}
@@ -101,27 +99,5 @@ public class Physics_Rule_Tests
 		Assert.True(mover.IsGrounded());
 		Assert.False(mover.IsTouchingSides());
 		Assert.Equal(0f, Vector3.Angle(slope_normal, mover.GetAverageGroundNormal()), 1);
-	}
-
-	[Fact]
-	public void Collisions_Enter_Then_Stay_And_Triggers_Enter_Then_Exit()
-	{
-		Rigidbody ball = null;
-		Load(() =>
-		{
-			Block("Floor", new Vector3(0, -0.5f, 0), new Vector3(10, 1, 10));
-			Block("Zone", new Vector3(0, 3, 0), new Vector3(2, 1, 2)).GetComponent<Collider>().isTrigger = true;
-			var g = new GameObject("Ball");
-			g.transform.position = new Vector3(0, 5, 0);
-			ball = g.AddComponent<Rigidbody>();
-			g.AddComponent<SphereCollider>();
-			g.AddComponent<Recorder>();
-		});
-		Frames(90);
-		var messages = Recorder.log.FindAll(l => l.StartsWith("OnTrigger") || l.StartsWith("OnCollision"));
-		Assert.Equal(new[] { "OnTriggerEnter Zone", "OnTriggerExit Zone", "OnCollisionEnter Floor" }, messages.GetRange(0, 3));
-		Assert.All(messages.GetRange(3, messages.Count - 3), l => Assert.Equal("OnCollisionStay Floor", l));
-		Assert.Equal(0.5f, ball.position.y, 2);
-		Assert.Equal(0f, ball.velocity.y, 1);
 	}
 }

@@ -50,6 +50,12 @@ public class Rigidbody_Player_Tests
 		RigidbodyMover mover = Host.Find("Player").GetComponent<RigidbodyMover>();
 		Assert.True(mover.IsTouchingSides());
 		Assert.False(mover.IsGrounded());
+		// Pushed into the slope's foot the player is turned along it, never through the ground below.
+		host.Run("set Player Rigidbody.position 0,1,-5", "wait 0.3", "press D", "wait 2.5");
+		Assert.True(mover.transform.position.y > 0.99f, "at " + mover.transform.position);
+		host.Run("release D", "wait 2");
+		Assert.Equal(1f, mover.transform.position.y, 2);
+		Assert.Equal(Basic_FPS_Controller.State.grounded, Host.Find("Player").GetComponent<Basic_FPS_Controller>().state);
 	}
 
 	[Fact]
@@ -127,7 +133,10 @@ public class Rigidbody_Player_Tests
 		Transform player = Host.Find("Player").transform, caster = Host.Find("Caster").transform;
 		host.Run("set Player Transform.position 5,4,-5", "set Caster Transform.position 5.5,4.5,-3", "wait 1.5");
 		Assert.True(player.position.x < 3.5f && caster.position.x < 3.5f, player.position + " " + caster.position);
-		host.Run("set Player Transform.position 0,1,8", "set Caster Transform.position 3,1,8", "wait 0.3", "press W", "wait 0.6", "release W");
+		host.Run("set Player Transform.position 0,1,8", "set Caster Transform.position 3,1,8", "wait 0.3", "press W", "wait 0.6");
+		// Off the edge: air control 1.8 and a cliffPush of 0.8 x 6, eased by air friction.
+		Assert.InRange(Host.Find("Player").GetComponent<Rigidbody>().velocity.z, 5.5f, 6.6f);
+		host.Run("release W");
 		float z = player.position.z, caster_z = caster.position.z;
 		host.Run("wait 0.3");
 		// Without input only the cliffPush moves them on.

@@ -47,10 +47,11 @@ public class Tool_Tests
 		host.Run("press R", "wait 0.05", "release R");
 		Assert.Equal(-1f, cube.forward.z, 3);
 		Assert.Equal(1f, cube.up.y, 3);
+		// B resets: setting up loses the heading too.
+		host.Run("press B", "wait 0.05", "release B");
+		Assert.Equal(0f, Quaternion.Angle(Quaternion.identity, cube.rotation), 2);
 		host.Run("press F", "wait 0.05", "release F");
 		Assert.Equal(-1f, cube.up.y, 3);
-		host.Run("press B", "wait 0.05", "release B");
-		Assert.Equal(1f, cube.up.y, 3);
 	}
 
 	[Fact]

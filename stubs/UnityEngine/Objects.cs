@@ -284,7 +284,8 @@ namespace UnityEngine
 		public Vector3 up
 		{
 			get { return rotation * Vector3.up; }
-			set { rotation = Quaternion.FromToRotation(up, value) * rotation; }
+			// Turns world up onto the value from no rotation, so the heading is lost.
+			set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
 		}
 
 		public Transform GetChild(int index) { return children[index]; }

@@ -396,25 +396,32 @@ namespace UnityEngine
 			foreach (GameObject g in Player_Loop.objects.ToArray())
 				if (g.activeInHierarchy && g.GetComponent<Rigidbody>() is Rigidbody r && !r.isKinematic && bodies.Add(r)) r.Integrate(dt);
 
-			// Solid pairs are pushed apart, and an impulse at the contact stops them closing.
+			// Solid pairs are pushed apart, and an impulse at the contact stops them closing. A later
+			// pass may take back what a pair pushed and gave before, so that a body pressed between
+			// two colliders comes to rest against both rather than pushed off one by the other.
+			var given = new Dictionary<(Collider, Collider), (float push, float impulse)>();
 			for (int pass = 0; pass < 4; pass++)
 				for (int i = 0; i < colliders.Count; i++)
 					for (int j = i + 1; j < colliders.Count; j++)
 					{
 						Collider a = colliders[i], b = colliders[j];
 						Rigidbody ra = Dynamic(a), rb = Dynamic(b);
-						if (a.isTrigger || b.isTrigger || ra == null && rb == null || Excluded(a, b) || !Near(a, b)) continue;
+						bool before = given.TryGetValue((a, b), out var total);
+						if (a.isTrigger || b.isTrigger || ra == null && rb == null || Excluded(a, b) || !before && !Near(a, b)) continue;
 						ContactPoint c = Deepest(a, b);
-						if (c.depth <= 0f) continue;
+						float push = Mathf.Max(c.depth, -total.push);
+						if (!before && push <= 0f) continue;
 						float share = ra != null && rb != null ? 0.5f : 1f;
-						if (ra != null) ra.transform.position += c.normal * c.depth * share;
-						if (rb != null) rb.transform.position -= c.normal * c.depth * share;
+						if (ra != null) ra.transform.position += c.normal * push * share;
+						if (rb != null) rb.transform.position -= c.normal * push * share;
 						Vector3 va = ra != null ? ra.Point_Velocity(c.point) : Vector3.zero, vb = rb != null ? rb.Point_Velocity(c.point) : Vector3.zero;
 						float closing = Vector3.Dot(va - vb, c.normal);
-						if (closing >= 0f) continue;
 						float impulse = -closing / ((ra != null ? ra.Response(c.point, c.normal) : 0f) + (rb != null ? rb.Response(c.point, c.normal) : 0f));
+						// Apart, the pair gives nothing; touching, it stops the closing.
+						impulse = c.depth - push > -contact_offset ? Mathf.Max(impulse, -total.impulse) : -total.impulse;
 						if (ra != null) ra.Apply_Impulse(c.point, c.normal * impulse);
 						if (rb != null) rb.Apply_Impulse(c.point, -c.normal * impulse);
+						given[(a, b)] = (total.push + push, total.impulse + impulse);
 					}
 
 			var now_touching = new HashSet<(Collider, Collider)>();
