@@ -19,8 +19,8 @@ public static partial class Scenes
 
 	/// <summary>
 	/// The body of a player 2 high: Rigidbody and CapsuleCollider, its camera rig turned by the
-	/// mouse, and where wanted a feet trigger reaching 0.1 below it, narrow enough to leave the
-	/// ground when the capsule does.
+	/// mouse, and where wanted a feet trigger reaching 0.3 below it, so that it still touches a
+	/// 50 degree slope the capsule rests on, and narrow enough to leave the ground when the capsule does.
 	/// </summary>
 	static GameObject Player_Body(string name, Vector3 position, bool feet)
 	{
@@ -35,7 +35,7 @@ public static partial class Scenes
 		orbit._Input_Type = OrbitCamera.Input_Type.mouse;
 		if (!feet) return player;
 		GameObject foot = Make(prefix + "Feet", player.transform, new Vector3(0, -1, 0));
-		foot.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.2f, 0.1f);
+		foot.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.6f, 0.1f);
 		foot.AddComponent<MeshRenderer>();
 		foot.AddComponent<Detection_Trigger>();
 		return player;

@@ -131,7 +131,10 @@ public class Rigidbody_Player_Tests
 	{
 		var host = new Host("third_person");
 		Transform player = Host.Find("Player").transform, caster = Host.Find("Caster").transform;
-		host.Run("set Player Transform.position 5,4,-5", "set Caster Transform.position 5.5,4.5,-3", "wait 1.5");
+		host.Run("set Player Transform.position 5,4,-5", "set Caster Transform.position 5.5,4.5,-3", "wait 0.5");
+		// The feet touch the slope: pushed downhill at slide_speed 10 less air friction 2, not falling at gravity 30.
+		Assert.InRange(Host.Find("Player").GetComponent<Rigidbody>().velocity.magnitude, 4f, 7f);
+		host.Run("wait 1");
 		Assert.True(player.position.x < 3.5f && caster.position.x < 3.5f, player.position + " " + caster.position);
 		host.Run("set Player Transform.position 0,1,8", "set Caster Transform.position 3,1,8", "wait 0.3", "press W", "wait 0.6");
 		// Off the edge: air control 1.8 and a cliffPush of 0.8 x 6, eased by air friction.
