@@ -106,7 +106,6 @@ public static partial class Scenes
 	// Job 18: a kinematic platform loops through three waypoints; a player stands on it.
 	static void Platform()
 	{
-		// Keep Rider before Platform: the platform adds its carry after the rider sets its velocity.
 		GameObject rider = Make("Rider", null, new Vector3(0, 1.3f, 0));
 		Body(rider, false);
 		rider.AddComponent<CapsuleCollider>();

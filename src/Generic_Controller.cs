@@ -86,7 +86,7 @@ public class Generic_Controller : MonoBehaviour {
 			// carried speed, clamped so the result never reverses; e.g. 6 becomes 5.52.
 			g *= magnitude - Mathf.Clamp (_horizontal_movement.walk_speed*_vertical_movement.airControl, 0f, magnitude);
 		}
-		Add_Momentum (g, true);
+		Add_Momentum (g, false);
 	}
 
 	void Update () {

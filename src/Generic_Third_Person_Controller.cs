@@ -9,8 +9,8 @@ public class Generic_Third_Person_Controller : MonoBehaviour
 	[System.Serializable]
 	private class Horizontal_Movement
 	{
-		public float 	walk_speed 				= 13.0f;
-		public float 	sprint_speed 			= 1.3f;
+		public float 	walk_speed 				= 1.3f;
+		public float 	sprint_speed 			= 13.0f;
 		public float 	sprint_acceleration		= 2.0f;
 	}
 
@@ -92,8 +92,8 @@ public class Generic_Third_Person_Controller : MonoBehaviour
 		if(s != Vector3.zero)
 		{
 			float t = _camera_movement.turn_speed; // base turndir speed
-			// Turn rate scales with speed relative to sprint_speed, e.g. speed 0.65 with
-			// sprint_speed 1.3 turns the camera at half turn_speed; above sprint_speed it clamps
+			// Turn rate scales with speed relative to sprint_speed, e.g. speed 6.5 with
+			// sprint_speed 13 turns the camera at half turn_speed; above sprint_speed it clamps
 			// to full.
 			s_scale = Mathf.InverseLerp(0.0f, _horizontal_movement.sprint_speed, s.magnitude);
 			t *= s_scale;

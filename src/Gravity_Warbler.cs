@@ -20,6 +20,8 @@ public class Gravity_Warbler : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
     {
+        // A body destroyed inside the trigger sends no exit, so it is dropped here.
+        rigidbodies.RemoveAll(rigid_body => rigid_body == null);
         foreach(Rigidbody rigid_body in rigidbodies)
         {
             // Closest point on the tube axis, which runs from this transform along forward; only
@@ -67,7 +69,7 @@ public class Gravity_Warbler : MonoBehaviour
         bool is_overturned = false;
 
         // Up nearly opposite the target makes FromToRotation's axis arbitrary, so the spin is
-        // taken around the camera facing direction instead.
+        // taken around the camera facing direction instead, or the body's forward without a camera.
         if(Vector3.Dot(t.up, target_direction)  < -0.001f)
         {
             is_overturned = true;
@@ -82,7 +84,8 @@ public class Gravity_Warbler : MonoBehaviour
 
         if(is_overturned)
         {
-            Vector3 hack_axis = t.GetComponentInChildren<OrbitCamera>().GetFacingDirection();
+            OrbitCamera orbit = t.GetComponentInChildren<OrbitCamera>();
+            Vector3 hack_axis = orbit ? orbit.GetFacingDirection() : t.forward;
 
             Quaternion inverted_rotation = Get_Counter_Rotation(q);
 

@@ -37,8 +37,8 @@ public class Moving_Rigidbody : MonoBehaviour
         next_position *= move_speed * Time.deltaTime;
 
         // Clamps the last step so the platform lands exactly on the waypoint instead of
-        // overshooting.
-        if (next_position.sqrMagnitude >= remaining_distance.sqrMagnitude)
+        // overshooting; a tiny remainder, which normalized turns into zero, counts too.
+        if (move_speed * Time.deltaTime >= remaining_distance.magnitude)
         {
             next_position = remaining_distance;
             Update_Waypoint();
@@ -46,11 +46,10 @@ public class Moving_Rigidbody : MonoBehaviour
 
         _rigidbody.MovePosition(_rigidbody.position + next_position);
 
-        // Riders in the trigger get the platform's velocity added, e.g. 0.2 units per 0.02 s step
-        // adds 10 units/s.
+        // Riders in the trigger are moved by the platform's step, on top of their own velocity.
         foreach(Rigidbody rigid in _trigger.rigidbodies)
         {
-            rigid.velocity += next_position / Time.deltaTime;
+            rigid.position += next_position;
         }
 	}
 

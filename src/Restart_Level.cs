@@ -8,8 +8,8 @@ public class Restart_Level : MonoBehaviour
 	
 	void Update ()
 	{
-		// GetKey, not GetKeyDown: holding R reloads the scene every frame.
-		if(Input.GetKey(KeyCode.R))
+		// Once a press: holding R does not reload the scene every frame.
+		if(Input.GetKeyDown(KeyCode.R))
 			Application.LoadLevel(Application.loadedLevel);
 	}
 }

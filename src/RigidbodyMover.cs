@@ -133,8 +133,8 @@ public class RigidbodyMover : MonoBehaviour
     {
         float angle = Vector3.Angle(GetUpVector(), _normal);
 
-        // Is the normal enough aligned with the e. up vector ?
-        if (angle < angle_ground)
+        // Is the normal enough aligned with the e. up vector ? A zero normal is a side contact.
+        if (_normal != Vector3.zero && angle < angle_ground)
         {
             isGrounded = true;
             listOfGroundNormals.Add(_normal);

@@ -20,6 +20,9 @@ public class Sensor_Test_Car : MonoBehaviour
     public float ang_drag = 10f;
     public Vector3 center_of_mass = Vector3.zero;
 
+    // Set in Update, where every key press is seen, and used by the next physics step.
+    private bool flip_requested;
+
     // Use this for initialization
     void Start()
     {
@@ -36,6 +39,11 @@ public class Sensor_Test_Car : MonoBehaviour
         }
 
         rig = GetComponent<Rigidbody>();
+    }
+
+    void Update()
+    {
+        if (Input.GetKeyDown(KeyCode.Space)) flip_requested = true;
     }
 
     void FixedUpdate()
@@ -81,8 +89,9 @@ public class Sensor_Test_Car : MonoBehaviour
         rig.AddForce(transform.forward * Input.GetAxis("Vertical") * move_speed * amount, ForceMode.Acceleration);
         rig.AddTorque(transform.up * Input.GetAxis("Horizontal") * turn_speed * amount * Time.deltaTime, ForceMode.VelocityChange);
 
-        if (Input.GetKeyDown(KeyCode.Space))
+        if (flip_requested)
         {
+            flip_requested = false;
             rig.AddTorque(transform.forward * 100, ForceMode.VelocityChange);
         }
     }

@@ -185,7 +185,7 @@ public class Sphere_Caster : MonoBehaviour
         }
 
         // Averaging over the last few hits smooths the normal across frames.
-        Add_Normal(ground_normal, _hit.point);
+        Add_Normal(ground_normal, hit_point);
         ground_normal = Get_Average_Normal();
         Visualize_Normals();
 

@@ -48,6 +48,9 @@ public class Generic_Player_Tests
 		float x = player.position.x;
 		host.Run("wait 0.3");
 		Assert.True(player.position.x < x - 0.3f, "slides toward -x");
+		// Sliding off the lower edge of the raised slope, it keeps its speed in the air.
+		host.Run("set Slope Transform.position 15,6,0", "set Player Transform.position 15,8,0", "wait 2");
+		Assert.True(player.position.x < 9.9f, "lands beyond the edge");
 	}
 
 	[Fact]

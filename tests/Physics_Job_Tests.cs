@@ -51,7 +51,8 @@ public class Physics_Job_Tests
 		Assert.True(car.rotation.eulerAngles.y > 10f);
 		host.Run("set Car Transform.position 0,30,0", "set Car Rigidbody.angularVelocity 0,0,0", "press W", "press A", "wait 0.5");
 		Assert.Equal(0f, Host.Find("Car").GetComponent<Rigidbody>().angularVelocity.magnitude, 3);
-		host.Run("release W", "release A", "wait 4", "press Space", "wait 0.1", "release Space", "wait 3");
+		// The press falls on a frame that runs no physics step.
+		host.Run("release W", "release A", "wait 4", "wait 0.0333", "press Space", "wait 0.0167", "release Space", "wait 3");
 		Assert.Equal(-1f, car.up.y, 1);
 	}
 
@@ -66,6 +67,16 @@ public class Physics_Job_Tests
 		host.Run("wait 4");
 		Assert.Equal(1f, body.up.y, 3);
 		Assert.Equal(30f, body.rotation.eulerAngles.y, 1);
+		// A body destroyed inside does not stop the tube turning the next one, which leaves
+		// upside down and without a camera, and is still turned upright.
+		Transform next = Host.Find("Flipper").transform;
+		Object.Destroy(Host.Find("Flipper_Camera"));
+		host.Run("set Tube_Body Transform.position -1,5,0", "set Tube_Body Rigidbody.velocity 0,0,0", "set Flipper Transform.position 0,6,-8", "set Flipper Rigidbody.velocity 0,0,2", "wait 0.05");
+		Object.Destroy(Host.Find("Tube_Body"));
+		host.Run("wait 3");
+		Assert.Equal(-1f, next.up.y, 3);
+		host.Run("wait 4");
+		Assert.Equal(1f, next.up.y, 3);
 	}
 
 	[Fact]
@@ -97,6 +108,12 @@ public class Physics_Job_Tests
 		Assert.Equal(6.5f, platform.position.x, 3);
 		Assert.InRange(platform.position.z, 1f, 6f);
 		Assert.Equal(platform.position.z, rider.position.z, 1);
+		// A rider that does not set its own velocity is carried too, not sped up every step.
+		host.Run("set Rider Basic_FPS_Controller.enabled false", "wait 1");
+		Assert.Equal(platform.position.z, rider.position.z, 1);
+		// A waypoint a whole number of steps away is reached too, and the loop goes on.
+		host.Run("set Waypoint_0 Transform.position 0.5,0,0", "wait 9");
+		Assert.True(platform.position.z > 0.5f, "left the waypoint " + platform.position);
 	}
 
 	[Fact]
