@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Jobs 2 and 3: the first-person player, its camera rig and sounds, and the settings menu.
+/// The first-person player, its camera rig and sounds, and the settings menu.
 /// </summary>
 public static partial class Scenes
 {

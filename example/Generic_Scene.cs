@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Jobs 6, 7 and 10: the generic player with its first/third-person switch and foot IK.
+/// The generic player with its first/third-person switch and foot IK.
 /// </summary>
 public static partial class Scenes
 {

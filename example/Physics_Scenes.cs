@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The scenes of the physics jobs: triggers, sensors, the hover car, gravity zones, the moving
+/// The scenes of the physics tools: triggers, sensors, the hover car, gravity zones, the moving
 /// platform, the spawner and the Y catcher.
 /// </summary>
 public static partial class Scenes
@@ -21,7 +21,7 @@ public static partial class Scenes
 		box.isTrigger = true;
 	}
 
-	// Job 11: a ball drifts through the trigger along x, the ignored one along z.
+	// A ball drifts through the trigger along x, the ignored one along z.
 	static void Detection()
 	{
 		Block("Ground", new Vector3(0, -0.5f, 0), new Vector3(20, 1, 20), Vector3.zero);
@@ -38,7 +38,7 @@ public static partial class Scenes
 		}
 	}
 
-	// Job 13: two probes over a block, one casting a ray and one a sphere.
+	// Two probes over a block, one casting a ray and one a sphere.
 	static void Sensor()
 	{
 		Block("Ground", new Vector3(0, -0.5f, 0), new Vector3(4, 1, 4), Vector3.zero);
@@ -56,7 +56,7 @@ public static partial class Scenes
 		}
 	}
 
-	// Job 14: a hover car on four downward sensors.
+	// A hover car on four downward sensors.
 	static void Car()
 	{
 		Block("Ground", new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200), Vector3.zero);
@@ -81,7 +81,7 @@ public static partial class Scenes
 		hover._sensor_back_right = sensors[3];
 	}
 
-	// Jobs 15 and 16: a body drifts through a gravity tube along z; another through a zone that
+	// A body drifts through a gravity tube along z; another through a zone that
 	// turns it upside down.
 	static void Gravity()
 	{
@@ -103,7 +103,7 @@ public static partial class Scenes
 		}
 	}
 
-	// Job 18: a kinematic platform loops through three waypoints; a player stands on it.
+	// A kinematic platform loops through three waypoints; a player stands on it.
 	static void Platform()
 	{
 		GameObject rider = Make("Rider", null, new Vector3(0, 1.3f, 0));
@@ -124,7 +124,7 @@ public static partial class Scenes
 		area.AddComponent<Trigger_Area>();
 	}
 
-	// Jobs 24 and 25: Q spawns sparks that destroy themselves; a ball falls and is caught.
+	// Q spawns sparks that destroy themselves; a ball falls and is caught.
 	static void Spawner()
 	{
 		GameObject prefab = Player_Loop.Prefab("Spark", spark =>

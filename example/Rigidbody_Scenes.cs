@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Jobs 4, 5, 8 and 9: players that move a Rigidbody through RigidbodyMover or Sphere_Caster.
+/// Players that move a Rigidbody through RigidbodyMover or Sphere_Caster.
 /// </summary>
 public static partial class Scenes
 {
@@ -41,7 +41,7 @@ public static partial class Scenes
 		return player;
 	}
 
-	// Job 4.
+	// The basic first-person player on RigidbodyMover.
 	static void Rigidbody_Fps()
 	{
 		Level();
@@ -50,7 +50,7 @@ public static partial class Scenes
 		player.AddComponent<Basic_FPS_Controller>();
 	}
 
-	// Jobs 5 and 9: the souls-like player with an animated model.
+	// The souls-like player with an animated model.
 	static void Souls()
 	{
 		Level();
@@ -63,7 +63,7 @@ public static partial class Scenes
 		model.AddComponent<AnimationControl_Character>().reference_transform = player.transform;
 	}
 
-	// Job 8: the generic third-person player on RigidbodyMover with feet, and on Sphere_Caster.
+	// The generic third-person player on RigidbodyMover with feet, and on Sphere_Caster.
 	static void Third_Person()
 	{
 		Level();

@@ -51,13 +51,13 @@ public static partial class Scenes
 		return g;
 	}
 
-	// Job 1: the vector helpers are static; the object only holds the script.
+	// The vector helpers are static; the object only holds the script.
 	static void Vectors()
 	{
 		Make("Vectorf", null, Vector3.zero).AddComponent<Vectorf>();
 	}
 
-	// Job 12: an orbit camera turned by the mouse on its own.
+	// An orbit camera turned by the mouse on its own.
 	static void Orbit()
 	{
 		GameObject rig = Make("Camera_Rig", null, new Vector3(0, 1, 0));
@@ -67,7 +67,7 @@ public static partial class Scenes
 		orbit._Input_Type = OrbitCamera.Input_Type.mouse;
 	}
 
-	// Job 17: R, F and B turn the cube.
+	// R, F and B turn the cube.
 	static void Rotate()
 	{
 		GameObject cube = Make("Cube", null, Vector3.zero);
@@ -75,7 +75,7 @@ public static partial class Scenes
 		cube.AddComponent<Rotate_Tests>();
 	}
 
-	// Job 19: a walker held on a planet of radius 5, its head turned by the mouse.
+	// A walker held on a planet of radius 5, its head turned by the mouse.
 	static void Sphere()
 	{
 		GameObject planet = Make("Planet", null, Vector3.zero);
@@ -90,7 +90,7 @@ public static partial class Scenes
 		head.AddComponent<Rotate_Around_Axis>();
 	}
 
-	// Jobs 20 to 23: an interpolated body, the frame-rate display and forcer, slow motion and
+	// An interpolated body, the frame-rate display and forcer, slow motion and
 	// restart.
 	static void Tools()
 	{

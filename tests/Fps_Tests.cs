@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 2 and 3: the first-person player and its settings menu, through the fps scene.
+/// The first-person player and its settings menu, through the fps scene.
 /// </summary>
 public class Fps_Tests
 {

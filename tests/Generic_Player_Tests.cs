@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 6, 7 and 10: the generic player, the first/third-person switch and foot IK, through the
+/// The generic player, the first/third-person switch and foot IK, through the
 /// generic scene.
 /// </summary>
 public class Generic_Player_Tests

@@ -2,7 +2,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 11, 13 to 16, 18, 24 and 25, each through its scene.
+/// The physics tools: triggers, sensors, the car, gravity zones, the platform and the spawner, each
+/// through its scene.
 /// </summary>
 public class Physics_Job_Tests
 {

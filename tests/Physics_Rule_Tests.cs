@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The casts and contacts the physics jobs rest on, through Sensor and RigidbodyMover.
+/// The casts and contacts the physics tools rest on, through Sensor and RigidbodyMover.
 /// </summary>
 public class Physics_Rule_Tests
 {

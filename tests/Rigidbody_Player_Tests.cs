@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 4, 5, 8 and 9: players on RigidbodyMover or Sphere_Caster, through their scenes.
+/// Players on RigidbodyMover or Sphere_Caster, through their scenes.
 /// </summary>
 public class Rigidbody_Player_Tests
 {

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 1, 12, 17, 19 to 23: the small tools, each through its scene.
+/// The small tools, each through its scene.
 /// </summary>
 public class Tool_Tests
 {
