@@ -27,7 +27,7 @@ public class OrbitCamera : MonoBehaviour
 
     void Awake()
     {
-        tr = base.transform;
+        tr = transform;
         cam = GetComponentInChildren<Camera>();
     }
 
@@ -123,7 +123,7 @@ public class OrbitCamera : MonoBehaviour
     {
         Quaternion _rot = tr.rotation;
         tr.localRotation = Quaternion.identity;
-        Vector3 v = base.transform.up;
+        Vector3 v = transform.up;
         tr.rotation = _rot;
         return v;
     }

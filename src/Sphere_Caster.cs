@@ -174,7 +174,7 @@ public class Sphere_Caster : MonoBehaviour
         {
             // A short ray from 0.2 above the hit point gets the face normal straight below; a
             // sphere cast normal can be bent at edges. On a miss, flat ground is assumed.
-            if (hit_collider.Raycast(new Ray(hit_point + base.transform.up * 0.2f, -_transform.up), out _hit, 0.202f))
+            if (hit_collider.Raycast(new Ray(hit_point + transform.up * 0.2f, -_transform.up), out _hit, 0.202f))
             {
                 ground_normal = _hit.normal;
             }
