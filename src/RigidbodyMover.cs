@@ -18,7 +18,7 @@ public class RigidbodyMover : MonoBehaviour
     private bool       isTouchingSides;
     private bool       isTouchingCeiling;
 
-    public delegate void OnImpactMethod(Vector3 collisionNormal, Vector3 surfaceNormal);
+    public delegate void OnImpactMethod(Vector3 relativeVelocity, Vector3 surfaceNormal);
     public                    event OnImpactMethod OnImpact;
 
     private Rigidbody rig;
@@ -123,8 +123,6 @@ public class RigidbodyMover : MonoBehaviour
 
         if (OnImpact != null)
         {
-            // The first argument is the relative velocity, even though the delegate names it
-            // collisionNormal.
             OnImpact(col.relativeVelocity, normal);
         }
     }
