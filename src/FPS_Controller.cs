@@ -277,9 +277,7 @@ public class FPS_Controller : MonoBehaviour {
 
 	void On_Ground_Contact_Lost () {
 
-		Vector3 current_velocity = saved_velocity;
-
-		current_velocity = Vectorf.Remove_Dot_Vector (current_velocity, transform.up);
+		Vector3 current_velocity = Vectorf.Remove_Dot_Vector (saved_velocity, transform.up);
 		float magnitude = current_velocity.magnitude;
 		Vector3 normal = Vector3.zero;
 

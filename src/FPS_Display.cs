@@ -20,7 +20,7 @@ public class FPS_Display : MonoBehaviour {
         current = Mathf.Round(current);
         current /= 100f;
 
-        _text.text = (current).ToString();
+        _text.text = current.ToString();
 
 		
 	}

@@ -77,8 +77,7 @@ public class Generic_Controller : MonoBehaviour {
 	}
 
 	void Handle_Momentum () {
-		Vector3 g = savedSpeed;
-		g = Vectorf.Remove_Dot_Vector (g, GetUpVector ());
+		Vector3 g = Vectorf.Remove_Dot_Vector (savedSpeed, GetUpVector ());
 		if (_vertical_movement.airControl != 0f && g != Vector3.zero) {
 			float magnitude = g.magnitude;
 			g /= magnitude;
@@ -91,8 +90,7 @@ public class Generic_Controller : MonoBehaviour {
 
 	void Update () {
 
-		Vector3 groundSpeed = savedSpeed;
-		groundSpeed = Vectorf.Remove_Dot_Vector (groundSpeed, transform.up);
+		Vector3 groundSpeed = Vectorf.Remove_Dot_Vector (savedSpeed, transform.up);
 		float move_speed_scale = 1f;
 		if (groundSpeed != Vector3.zero) {
 			float turnSpeed = _camera_movement.turn_speed;
@@ -334,9 +332,7 @@ public class Generic_Controller : MonoBehaviour {
 		if (!Is_Grounded()) {
 			return v;
 		}
-		Vector3 normal = Vector3.zero;
-
-		normal = GetGroundNormal ();
+		Vector3 normal = GetGroundNormal ();
 
 		if (useGroundNormal && state == State.grounded) { 								// Only rotated if grounded
 			v = Vectorf.RotateVectorOntoPlane (v, normal, transform.up);
@@ -356,9 +352,7 @@ public class Generic_Controller : MonoBehaviour {
 		if (!Is_Grounded()) {
 			return v;
 		}
-		Vector3 normal = Vector3.zero;
-
-		normal = GetGroundNormal ();
+		Vector3 normal = GetGroundNormal ();
 
 		if (useGroundNormal && state == State.grounded) { 
 			v = Vectorf.RotateVectorOntoPlane (v, normal, transform.up);

@@ -85,8 +85,7 @@ public class Generic_Third_Person_Controller : MonoBehaviour
 	{
 		// savedSpeed is last physics step's total velocity; only its part across transform.up
 		// drives camera turning, animation and model facing.
-		Vector3 s = savedSpeed;
-		s = Vectorf.Remove_Dot_Vector(s, transform.up);
+		Vector3 s = Vectorf.Remove_Dot_Vector(savedSpeed, transform.up);
 		float s_scale = 1.0f;
 
 		if(s != Vector3.zero)
@@ -382,15 +381,12 @@ public class Generic_Third_Person_Controller : MonoBehaviour
 		if(!Is_Grounded())
 			return n;
 		
-		Vector3 a = Vector3.zero;
-		
-		
-		a = GetGroundNormal();
+		Vector3 normal = GetGroundNormal();
 
 		// On the ground, input directions are tilted by the rotation from up to the ground normal
 		// so movement follows the slope.
 		if(useGroundNormal && state == State.grounded)
-			n = Vectorf.RotateVectorOntoPlane(n, a, transform.up);
+			n = Vectorf.RotateVectorOntoPlane(n, normal, transform.up);
 
 		return n;
 	}
@@ -406,13 +402,10 @@ public class Generic_Third_Person_Controller : MonoBehaviour
 		if(!Is_Grounded())
 			return n;
 
-		Vector3 a = Vector3.zero;
-		
-		
-		a = GetGroundNormal();
+		Vector3 normal = GetGroundNormal();
 
 		if(useGroundNormal && state == State.grounded)
-			n = Vectorf.RotateVectorOntoPlane(n, a, transform.up);
+			n = Vectorf.RotateVectorOntoPlane(n, normal, transform.up);
 
 		return n;
 	}

@@ -77,9 +77,6 @@ public class Gravity_Warbler : MonoBehaviour
 
         Quaternion q = Quaternion.FromToRotation(t.up, target_direction);
 
-        float start_time = Time.time;
-        Quaternion start_q = t.rotation;
-
         Quaternion target_q = q * t.rotation;
 
         if(is_overturned)

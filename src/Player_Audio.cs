@@ -60,7 +60,7 @@ public class Player_Audio : MonoBehaviour
 
     void On_Step()
     {
-        int random = UnityEngine.Random.Range(0, footsteps.Length);
+        int random = Random.Range(0, footsteps.Length);
         // Avoids repeating the previous clip by moving to the next index, wrapping with the
         // modulo.
         if (random == old_footstep_index) random++;
@@ -72,10 +72,8 @@ public class Player_Audio : MonoBehaviour
 
     public void Set_Walking(bool is_grounded, Vector3 movement_vector)
     {
-        float speed = movement_vector.magnitude;
-        movement_speed = speed;
+        movement_speed = movement_vector.magnitude;
         // Counts as walking only when grounded and moving faster than 1 unit per second.
-        bool new_state = is_grounded && movement_speed > 1f;
-        is_walking = new_state;
+        is_walking = is_grounded && movement_speed > 1f;
     }
 }

@@ -59,14 +59,9 @@ public class Rotate_Tests : MonoBehaviour
 
         Quaternion rotation = Quaternion.FromToRotation(t.up, target_direction);
 
-        float start_time = Time.time;
-        Quaternion start_q = t.rotation;
-
-        Quaternion target_q = rotation * t.rotation;
-
         // Looks back along the rotated forward with the target as up, so the body faces opposite
         // its rotated heading.
-        target_q = Quaternion.LookRotation(-(rotation * t.forward), target_direction);
+        Quaternion target_q = Quaternion.LookRotation(-(rotation * t.forward), target_direction);
 
 
         t.rotation = target_q;

@@ -9,9 +9,7 @@ public class Vectorf : MonoBehaviour {
 		// from -180 to 180 degrees.
 		float sign = Mathf.Sign(Vector3.Dot (plane_normal, Vector3.Cross (a, b)));
 		
-		float signedAngle = angle * sign;
-	
-		return signedAngle;
+		return angle * sign;
 	}
 	
 	public static float Get_Dot_Amount_From_Vector(Vector3 v, Vector3 direction)
@@ -19,9 +17,7 @@ public class Vectorf : MonoBehaviour {
 		// Normalizes only non-unit directions; a zero direction gives zero results.
 		if(direction.sqrMagnitude != 1)
 			direction.Normalize();
-		float mag = Vector3.Dot(v, direction);
-		
-		return mag;
+		return Vector3.Dot(v, direction);
 	}
 	
 	public static Vector3 Remove_Dot_Vector(Vector3 v, Vector3 direction)
